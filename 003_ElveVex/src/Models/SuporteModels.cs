@@ -24,29 +24,6 @@ namespace ElveVex.Models
         [JsonIgnore] public string Erro { get; set; }
     }
 
-    /// <summary>Cobrança iniciada na API.</summary>
-    public sealed class CobrancaInfo
-    {
-        [JsonProperty("pagamentoId")] public int PagamentoId { get; set; }
-        [JsonProperty("assinaturaId")] public int AssinaturaId { get; set; }
-        [JsonProperty("status")] public string Status { get; set; }
-        /// <summary>
-        /// Decimal keeps the amount exact for display and payment.
-        /// </summary>
-        [JsonProperty("valor")] public decimal Valor { get; set; }
-        [JsonProperty("descricao")] public string Descricao { get; set; }
-        /// <summary>
-        /// Either Pix field may be absent, depending on what the server returns.
-        /// </summary>
-        [JsonProperty("pixCopiaECola")] public string PixCopiaECola { get; set; }
-        [JsonProperty("qrCodeBase64")] public string QrCodeBase64 { get; set; }
-        [JsonProperty("ticketUrl")] public string TicketUrl { get; set; }
-        [JsonProperty("paymentIdGateway")] public string PaymentIdGateway { get; set; }
-        [JsonProperty("mensagem")] public string Mensagem { get; set; }
-        [JsonIgnore] public bool Sucesso { get; set; }
-        [JsonIgnore] public string Erro { get; set; }
-    }
-
     /// <summary>Conceder licença de teste ou prorrogar cortesia (cliente sem licença ativa).</summary>
     public sealed class CortesiaInfo
     {
@@ -60,20 +37,5 @@ namespace ElveVex.Models
         [JsonProperty("proximaCortesiaEm")] public string ProximaCortesiaEm { get; set; }
         [JsonProperty("mensagem")] public string Mensagem { get; set; }
         [JsonIgnore] public string Erro { get; set; }
-    }
-
-    /// <summary>Plano de assinatura para renovação.</summary>
-    public sealed class PlanoInfo
-    {
-        [JsonProperty("id")] public int Id { get; set; }
-        [JsonProperty("descricao")] public string Descricao { get; set; }
-        [JsonProperty("valor")] public decimal Valor { get; set; }
-        [JsonProperty("diasLiberacao")] public int DiasLiberacao { get; set; }
-
-        /// <summary>
-        /// Formats with the current culture's N2, e.g. Valor 49.9 and 30 days gives "Mensal — R$
-        /// 49,90 (30 dias)" under pt-BR.
-        /// </summary>
-        public override string ToString() => $"{Descricao} — R$ {Valor:N2} ({DiasLiberacao} dias)";
     }
 }
