@@ -13,13 +13,21 @@ namespace Backend.Tests
 
         public string Raiz { get; }
 
-        protected Servidor(string exe, string caminho)
+        /// <summary>Uma URL local em que ninguém atende.</summary>
+        public static string UrlSemServidor() => "http://127.0.0.1:" + PortaLivre() + "/";
+
+        private static int PortaLivre()
         {
             var ouvinte = new TcpListener(IPAddress.Loopback, 0);
             ouvinte.Start();
             var porta = ((IPEndPoint)ouvinte.LocalEndpoint).Port;
             ouvinte.Stop();
-            Raiz = "http://127.0.0.1:" + porta + "/";
+            return porta;
+        }
+
+        protected Servidor(string exe, string caminho)
+        {
+            Raiz = UrlSemServidor();
 
             var arquivo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
             var mono = Type.GetType("Mono.Runtime") != null;
@@ -45,5 +53,10 @@ namespace Backend.Tests
     public sealed class AnttServidor : Servidor
     {
         public AnttServidor() : base("AnttPef.exe", "pefServices/api/") { }
+    }
+
+    public sealed class LicenciamentoServidor : Servidor
+    {
+        public LicenciamentoServidor() : base("Licenciamento.exe", "") { }
     }
 }
