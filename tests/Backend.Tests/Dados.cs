@@ -22,28 +22,28 @@ namespace Backend.Tests
         public static CiotPagamentoPixInput Pix() =>
             new CiotPagamentoPixInput { ChavePix = "pix@exemplo.com", IdentificadorPix = "ID1", CpfCnpjCreditado = Contratado };
 
-        public static DeclararOperacaoInput CargaLotacao(string idOperacao = "ID-1")
+        public static DeclararOperacaoInput CargaLotacao()
         {
             var input = CiotDeclaracaoFactory.CriarCargaLotacaoContaCorrente(Contratado, Rntrc, Contratante, Destinatario,
                 1500m, DateTime.Today, DateTime.Today.AddDays(3), 3550308, 3304557, 430, "0101", 12000m, "5", Veiculos(), Conta());
-            input.IdOperacaoTransporte = idOperacao;
+            input.IdOperacaoTransporte = "ID-1";
             return input;
         }
 
-        public static CargaFracionadaInput CargaFracionada(string idOperacao = "ID-2")
+        public static CargaFracionadaInput CargaFracionada()
         {
             var input = CiotCargaFracionadaFactory.CriarCargaFracionadaPix(Contratado, Rntrc, Contratante, Destinatario,
                 800m, DateTime.Today, DateTime.Today.AddDays(10), 3550308, 4106902, 410, "0101", 900m, "5",
                 new List<string> { "98.765.432/0001-98" }, Veiculos(), Pix());
-            input.IdOperacaoTransporte = idOperacao;
+            input.IdOperacaoTransporte = "ID-2";
             return input;
         }
 
-        public static TacAgregadoInput TacAgregado(string idOperacao = "ID-3")
+        public static TacAgregadoInput TacAgregado()
         {
             var input = CiotTacAgregadoFactory.CriarTacAgregadoContaCorrente(Contratado, Rntrc, Contratante,
                 5000m, DateTime.Today.AddDays(20), Veiculos(), Conta());
-            input.IdOperacaoTransporte = idOperacao;
+            input.IdOperacaoTransporte = "ID-3";
             return input;
         }
     }

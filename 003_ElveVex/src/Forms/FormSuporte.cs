@@ -62,7 +62,7 @@ namespace ElveVex.Forms
                 ForeColor = Color.White,
                 FlatStyle = FlatStyle.Flat,
                 UseVisualStyleBackColor = false,
-                Enabled = _o.WhatsApp != null && _o.WhatsApp.Valido()
+                Enabled = _o.WhatsApp.Valido()
             };
             _btnWhatsApp.FlatAppearance.BorderColor = Color.FromArgb(20, 120, 60);
             _btnWhatsApp.Click += (s, e) => AbrirEndereco("https://wa.me/" + _o.WhatsApp.NumeroE164());
