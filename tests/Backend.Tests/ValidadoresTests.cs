@@ -45,7 +45,9 @@ namespace Backend.Tests
 
             var veiculo = Dados.CargaLotacao();
             veiculo.Veiculos[0].NumeroEixos = " ";
+            veiculo.Veiculos.Add(null);
             TemErro(CiotValidator.ValidarDeclaracao(veiculo), "Veículo 1: número de eixos");
+            TemErro(CiotValidator.ValidarDeclaracao(veiculo), "Veículo 2: dados não informados");
         }
 
         [Fact]
@@ -96,7 +98,9 @@ namespace Backend.Tests
 
             var veiculos = Dados.CargaFracionada();
             for (int i = 0; i < 5; i++) veiculos.AdicionarVeiculo("AAA000" + i, Dados.Rntrc, "2");
+            veiculos.Veiculos[1] = null;
             TemErro(CargaFracionadaValidator.Validar(veiculos), "até 5 veículos");
+            TemErro(CargaFracionadaValidator.Validar(veiculos), "Veículo 2: dados não informados");
 
             var outros = Dados.CargaFracionada();
             outros.Pagamentos[0] = new PagamentoInput { TipoPagamento = 5, CpfCnpjCreditado = Dados.Contratado };
@@ -122,6 +126,9 @@ namespace Backend.Tests
             var r = TacAgregadoValidator.Validar(outros);
             TemErro(r, "'Outros' (5) não é permitido");
             TemErro(r, "Chave PIX não deve ser informada para tipo de pagamento Outros");
+
+            outros.Veiculos.Add(null);
+            TemErro(TacAgregadoValidator.Validar(outros), "Veículo 2: dados não informados");
         }
 
         [Fact]

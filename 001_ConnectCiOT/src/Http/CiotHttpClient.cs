@@ -18,6 +18,7 @@ namespace ConnectCiOT.Http
     public class CiotHttpClient
     {
         private readonly CiotConfig _config;
+        private X509Certificate2 _certificado;
         /// <summary>
         /// Holds the JSON of the most recent request from either post method, even when the send
         /// later fails; one instance shared across threads can show another call's body.
@@ -212,16 +213,15 @@ namespace ConnectCiOT.Http
             if (string.IsNullOrWhiteSpace(_config.CaminhoCertificado))
                 return;
 
-            // The certificate file is loaded again on every request; a wrong password or missing
-            // file throws here.
-            var certificado = new X509Certificate2(
+            // The certificate file is loaded once per client and its key is not persisted, so
+            // requests do not leave key files behind; a wrong password or missing file throws here.
+            _certificado = _certificado ?? new X509Certificate2(
                 _config.CaminhoCertificado,
                 _config.SenhaCertificado,
                 X509KeyStorageFlags.MachineKeySet |
-                X509KeyStorageFlags.Exportable |
-                X509KeyStorageFlags.PersistKeySet);
+                X509KeyStorageFlags.Exportable);
 
-            request.ClientCertificates.Add(certificado);
+            request.ClientCertificates.Add(_certificado);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 using ConnectCiOT.Config;
@@ -31,8 +31,8 @@ namespace ConnectCiOT.Services
         private static readonly object _lock = new object();
 
         // Cache de métodos resolvidos POR AMBIENTE, compartilhado no processo.
-        private static readonly Dictionary<AmbienteCiot, MetodoCache> _cache
-            = new Dictionary<AmbienteCiot, MetodoCache>();
+        private static readonly ConcurrentDictionary<AmbienteCiot, MetodoCache> _cache
+            = new ConcurrentDictionary<AmbienteCiot, MetodoCache>();
 
         private sealed class MetodoCache
         {
@@ -91,8 +91,8 @@ namespace ConnectCiOT.Services
         // -----------------------------------------------------------------
         private CiotIdOperacaoProvider.MetodoCache ObterCache(AmbienteCiot ambiente)
         {
-            // This read happens without the lock, while writes happen inside it; Dictionary does
-            // not guarantee that a read running at the same time as a write is consistent.
+            // This read happens without the lock, while writes happen inside it;
+            // ConcurrentDictionary keeps a read consistent while another thread writes.
             if (_cache.TryGetValue(ambiente, out var existente))
                 return existente;
 

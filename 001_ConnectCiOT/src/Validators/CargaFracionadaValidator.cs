@@ -107,8 +107,11 @@ namespace ConnectCiOT.Validators
                 for (int i = 0; i < input.Veiculos.Count; i++)
                 {
                     var v = input.Veiculos[i];
-                    // A null entry in Veiculos would throw here, because there is no null check
-                    // before reading Placa.
+                    if (v == null)
+                    {
+                        result.AdicionarErro($"Veículo {i + 1}: dados não informados.");
+                        continue;
+                    }
                     if (string.IsNullOrWhiteSpace(v.Placa))
                         result.AdicionarErro($"Veículo {i + 1}: placa é obrigatória.");
                     if (string.IsNullOrWhiteSpace(v.NumeroEixos))

@@ -202,6 +202,13 @@ namespace ConnectCiOT.Validators
                 {
                     var v = input.Veiculos[i];
 
+                    if (v == null)
+                    {
+                        result.AdicionarErro(
+                            $"Veículo {i + 1}: dados não informados.");
+                        continue;
+                    }
+
                     // The mapper skips blank-plate vehicles, and this check turns them into errors
                     // instead.
                     if (string.IsNullOrWhiteSpace(v.Placa))

@@ -90,6 +90,11 @@ namespace ConnectCiOT.Validators
                 for (int i = 0; i < input.Veiculos.Count; i++)
                 {
                     var v = input.Veiculos[i];
+                    if (v == null)
+                    {
+                        result.AdicionarErro($"Veículo {i + 1}: dados não informados.");
+                        continue;
+                    }
                     if (string.IsNullOrWhiteSpace(v.Placa))
                         result.AdicionarErro($"Veículo {i + 1}: placa é obrigatória.");
                     if (string.IsNullOrWhiteSpace(v.NumeroEixos))
