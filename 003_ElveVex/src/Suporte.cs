@@ -15,21 +15,21 @@ namespace ElveVex
         /// </summary>
         public static void Abrir(IWin32Window owner, SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             using (var form = new FormSuporte(options))
                 form.ShowDialog(owner);
         }
 
         public static void AbrirRenovacao(IWin32Window owner, SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             using (var form = new FormRenovacao(options))
                 form.ShowDialog(owner);
         }
 
         public static void AbrirStatus(IWin32Window owner, SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             using (var form = new FormStatusLicenca(options))
                 form.ShowDialog(owner);
         }
@@ -39,7 +39,7 @@ namespace ElveVex
         /// </summary>
         public static bool Cadastrar(IWin32Window owner, SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             using (var form = new FormCadastroCliente(options))
             {
                 form.ShowDialog(owner);
@@ -49,7 +49,7 @@ namespace ElveVex
 
         public static ResultadoCadastro CadastrarObrigatorio(IWin32Window owner, SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             // Obrigatorio is set before ShowDialog so the form can require a choice; DesejaSair is
             // reported back alongside Cadastrado.
             using (var form = new FormCadastroCliente(options) { Obrigatorio = true })
@@ -65,7 +65,7 @@ namespace ElveVex
         /// </summary>
         public static bool PrecisaCadastro(SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             return string.IsNullOrWhiteSpace(ObterCnpjLicenciado(options));
         }
 
@@ -75,7 +75,7 @@ namespace ElveVex
         /// </summary>
         public static string ObterCnpjLicenciado(SuporteOptions options)
         {
-            Normalizar(options);
+            Normalizar(options, Assembly.GetCallingAssembly());
             try
             {
                 return new SuporteLicencaService(options).ObterCnpjLicenciado() ?? string.Empty;
@@ -90,7 +90,7 @@ namespace ElveVex
         /// Mutates the caller's options in place, so defaults persist on the same instance across
         /// calls.
         /// </summary>
-        private static void Normalizar(SuporteOptions o)
+        private static void Normalizar(SuporteOptions o, Assembly host)
         {
             if (o == null) throw new ArgumentNullException(nameof(o));
             if (string.IsNullOrWhiteSpace(o.Produto))
@@ -106,8 +106,9 @@ namespace ElveVex
             {
                 try
                 {
-                    // GetEntryAssembly can be null, for example when hosted from unmanaged code.
-                    var asm = Assembly.GetEntryAssembly() ?? Assembly.GetCallingAssembly();
+                    // GetEntryAssembly can be null, for example when hosted from unmanaged code; the
+                    // host assembly that called the public entry point is used then.
+                    var asm = Assembly.GetEntryAssembly() ?? host;
                     if (asm != null) o.VersaoSistema = asm.GetName().Version;
                 }
                 catch { }

@@ -149,6 +149,19 @@ namespace Backend.Tests
             opcoes.ObterCnpj = () => "11444777000161";
             Assert.False(Suporte.PrecisaCadastro(opcoes));
             Assert.Equal("11444777000161", Suporte.ObterCnpjLicenciado(opcoes));
+
+            // Num domínio sem assembly de entrada, a versão vem do assembly do host que chamou.
+            var dominio = AppDomain.CreateDomain("HostSemEntrada", null, AppDomain.CurrentDomain.SetupInformation);
+            dominio.DoCallBack(VersaoSemAssemblyDeEntrada);
+            Assert.Equal(typeof(SuporteLicencaServiceTests).Assembly.GetName().Version.ToString(), dominio.GetData("versao"));
+            AppDomain.Unload(dominio);
+        }
+
+        private static void VersaoSemAssemblyDeEntrada()
+        {
+            var opcoes = new SuporteOptions { Produto = Produto, ApiUrl = "http://127.0.0.1:1", ObterCnpj = () => "11444777000161" };
+            Suporte.PrecisaCadastro(opcoes);
+            AppDomain.CurrentDomain.SetData("versao", opcoes.VersaoSistema.ToString());
         }
     }
 
